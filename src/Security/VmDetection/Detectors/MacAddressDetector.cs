@@ -85,7 +85,7 @@ public class MacAddressDetector : IMacAddressDetector
                 if (physicalAddress == null || physicalAddress.GetAddressBytes().Length == 0)
                     continue;
                 
-                var macString = BitConverter.ToString(physicalAddress.GetAddressBytes());
+                var macString = BitConverter.ToString(physicalAddress.GetAddressBytes()).Replace('-', ':');
                 var macPrefix = macString.Length >= 8 ? macString.Substring(0, 8) : macString;
                 
                 var adapterInfo = new MacAddressInfo
