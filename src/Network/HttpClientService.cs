@@ -21,8 +21,8 @@ public class HttpClientService : IDisposable
         _timeout = timeout;
         _maxRetries = maxRetries;
         
-        // This same timeout limits each attempt, including whole downloads that use
-        // ResponseHeadersRead, because it covers reading the body stream.
+        // This timeout ends at the response headers; the downloads, which use ResponseHeadersRead,
+        // bound each attempt's body reads by the same timeout themselves.
         _httpClient = new HttpClient
         {
             Timeout = timeout
@@ -106,8 +106,9 @@ public class HttpClientService : IDisposable
             using var contentStream = await response.Content.ReadAsStreamAsync();
             using var memoryStream = new MemoryStream();
             
+            using var bodyTimeout = new CancellationTokenSource(_timeout);
             int bytesRead;
-            while ((bytesRead = await contentStream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+            while ((bytesRead = await contentStream.ReadAsync(buffer, 0, buffer.Length, bodyTimeout.Token)) > 0)
             {
                 await memoryStream.WriteAsync(buffer, 0, bytesRead);
                 totalRead += bytesRead;
@@ -149,8 +150,9 @@ public class HttpClientService : IDisposable
             // earlier download instead of appending to it.
             using var fileStream = new FileStream(destinationPath, FileMode.Create, FileAccess.Write, FileShare.None, 8192, true);
 
+            using var bodyTimeout = new CancellationTokenSource(_timeout);
             int bytesRead;
-            while ((bytesRead = await contentStream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+            while ((bytesRead = await contentStream.ReadAsync(buffer, 0, buffer.Length, bodyTimeout.Token)) > 0)
             {
                 await fileStream.WriteAsync(buffer, 0, bytesRead);
                 totalRead += bytesRead;
