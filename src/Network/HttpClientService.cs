@@ -96,7 +96,7 @@ public class HttpClientService : IDisposable
             Logger.Debug($"Downloading bytes from: {url}", "HttpClient");
             // ResponseHeadersRead lets the body be streamed in 8 KB chunks so progress can be
             // reported while it arrives.
-            var response = await _httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
+            using var response = await _httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
             response.EnsureSuccessStatusCode();
             
             var totalBytes = response.Content.Headers.ContentLength ?? 0;
@@ -138,7 +138,7 @@ public class HttpClientService : IDisposable
                 Directory.CreateDirectory(directory);
             }
 
-            var response = await _httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
+            using var response = await _httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
             response.EnsureSuccessStatusCode();
 
             var totalBytes = response.Content.Headers.ContentLength ?? 0;

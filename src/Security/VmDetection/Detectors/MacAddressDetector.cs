@@ -25,7 +25,6 @@ public class MacAddressDetector : IMacAddressDetector
         
         // Hyper-V
         ["00:15:5D"] = "Hyper-V",
-        ["00:03:FF"] = "Hyper-V",
         
         // Xen
         ["00:16:3E"] = "Xen",
@@ -37,8 +36,8 @@ public class MacAddressDetector : IMacAddressDetector
         // Parallels
         ["00:1C:42"] = "Parallels",
         
-        // Virtual PC
-        ["00:03:FF"] = "Virtual PC",
+        // Virtual PC, and Hyper-V on the same prefix
+        ["00:03:FF"] = "Virtual PC/Hyper-V",
     };
     
     /// <summary>
