@@ -99,7 +99,6 @@ public class HttpClientService : IDisposable
             using var response = await _httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
             response.EnsureSuccessStatusCode();
             
-            var totalBytes = response.Content.Headers.ContentLength ?? 0;
             var buffer = new byte[8192];
             var totalRead = 0L;
             
@@ -141,7 +140,6 @@ public class HttpClientService : IDisposable
             using var response = await _httpClient.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
             response.EnsureSuccessStatusCode();
 
-            var totalBytes = response.Content.Headers.ContentLength ?? 0;
             var buffer = new byte[8192];
             var totalRead = 0L;
 
